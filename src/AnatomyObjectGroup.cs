@@ -15,7 +15,7 @@ public class AnatomyObjectGroup {
 	MeshRenderer lowDetailRenderer;
 	
 	public enum Mode {
-		Combined, Split, Hidden
+		Combined, Split, Hidden, Individual
 	}
 	
 	public AnatomyObjectGroup(Transform transform) {

@@ -618,6 +618,11 @@ public class CameraController : MonoBehaviour
         return objectViewable;
     }
 
+    public void MoveCameraToObjects(List<AnatomyObject> objects)
+    {
+        MoveCameraToObjects(objects, string.Empty);
+    }
+
     //Move camera to point based on viewpoint (front or back)
     public void MoveCameraToObjects(List<AnatomyObject> objects, string viewpoint)
     {
