@@ -509,8 +509,8 @@ public class AnatomyController : MonoBehaviour
 		// Landmarks are selected without being highlighted.
 		if (selectedObject.type != AnatomyObject.Type.Landmark) {
 			selectedObject.SetMode(AnatomyObject.Mode.Highlighted);
+			selectedObject.group.UpdateGroup();
 		}
-		selectedObject.group.UpdateGroup();
 		if (CanvasController.controller.contentPanel.IsVisible()) {
 			CanvasController.controller.contentPanel.ShowInfoForObject(selectedObject);
 		} else {
@@ -531,7 +531,9 @@ public class AnatomyController : MonoBehaviour
 				obj.SetMode(AnatomyObject.Mode.Normal);
 			}
 		}
-		selectedObject.group.UpdateGroup();
+		if (selectedObject.group != null) {
+			selectedObject.group.UpdateGroup();
+		}
 		// The selection is kept while the content panel is open, so the panel still has an object
 		// to show.
 		if (!CanvasController.controller.contentPanel.IsVisible()) {

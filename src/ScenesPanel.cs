@@ -31,6 +31,7 @@ public class ScenesPanel : Panel
         {
             scenes.Add(scene);
         }
+        scenes.AddRange(UserContentController.Scenes);
 
         // A scene is listed under every type its name contains, and not at all if it contains
         // none.
@@ -93,7 +94,7 @@ public class ScenesPanel : Panel
         CanvasController.controller.RemoveAllLabels();
         CanvasController.controller.RemoveAllLandmarks();
 
-        CanvasController.controller.contentPanel.SetContent(scene.name, "Information", scene.text);
+        CanvasController.controller.contentPanel.SetContent(scene.name, "Information", scene.text ?? string.Empty);
 
         CanvasController.controller.SetSubtitle(scene.name);
         

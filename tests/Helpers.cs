@@ -55,6 +55,11 @@ public abstract class PlayerTest : IDisposable
 		return new Vector2(p.x, p.y);
 	}
 
+	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
+	{
+		Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
+	}
+
 	protected void Tap(string objectID) => player.Tap(ScreenPoint(objectID));
 
 	protected static List<string> Shown()
