@@ -262,8 +262,8 @@ public static class MainScene
 		label.gameObject.AddComponent<HorizontalLayoutGroup>().padding = new RectOffset { left = 10, right = 40 };
 		anatomyLabel.title = Label("Title", label, string.Empty, Center, V(-15, 0), V(160, 30));
 		anatomyLabel.button = Button("Menu Button", label, V(1, 0.5f), V(-18, 0), V(30, 30), anatomyLabel, "MenuButtonPressed");
-		anatomyLabel.arrow = UI("Arrow", label, V(0.5f, 0), V(0.5f, 0), Center, Zero, V(20, 20));
-		anatomyLabel.arrow.gameObject.AddComponent<Image>();
+		anatomyLabel.arrow = UI("Arrow", label, V(0.5f, 1), V(0.5f, 1), Center, Zero, V(20, 20));
+		anatomyLabel.arrow.gameObject.AddComponent<Image>().raycastTarget = false;
 		Register("Prefabs/AnatomyLabel", label.gameObject);
 
 		// Label: a landmark's name with its line.

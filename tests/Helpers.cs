@@ -48,11 +48,24 @@ public abstract class PlayerTest : IDisposable
 
 	protected static AnatomyObject Object(string objectID) => AnatomyController.controller.FindObjectWithID(objectID);
 
-	/// <summary>The screen point at the middle of a structure, through the main camera.</summary>
+	/// <summary>
+	/// A screen point on a structure where every ray of the tap's 7 x 7 grid meets it first, tried
+	/// over a 5 x 5 spread of points across its bounds.
+	/// </summary>
 	protected static Vector2 ScreenPoint(string objectID)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(Object(objectID).meshCollider.bounds.center);
-		return new Vector2(p.x, p.y);
+		Bounds b = Object(objectID).meshCollider.bounds;
+		for (int i = 0; i < 25; i++) {
+			Vector3 offset = new Vector3((i % 5 - 2) / 2.5f * b.extents.x, (i / 5 - 2) / 2.5f * b.extents.y, 0);
+			Vector3 p = Camera.main.WorldToScreenPoint(b.center + offset);
+			bool clear = p.z > 0;
+			for (int r = 0; r < 49 && clear; r++) {
+				Ray ray = Camera.main.ScreenPointToRay(p + new Vector3((r % 7 - 3) * 4, (r / 7 - 3) * 4, 0));
+				clear = Physics.Raycast(ray, out RaycastHit hit, 10) && hit.transform.name == objectID;
+			}
+			if (clear) return new Vector2(p.x, p.y);
+		}
+		throw new Xunit.Sdk.XunitException("no clear view of " + objectID);
 	}
 
 	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
