@@ -42,6 +42,20 @@ public abstract class PlayerTest : IDisposable
 
 	protected string Run(string command) => player.Run(command);
 
+	/// <summary>What an action prints to standard output.</summary>
+	protected static string Output(Action action)
+	{
+		TextWriter original = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try {
+			action();
+		} finally {
+			Console.SetOut(original);
+		}
+		return output.ToString();
+	}
+
 	protected static GameObject Find(string path) => Player.Find(path);
 
 	protected static string TextAt(string path) => Find(path).GetComponent<Text>().text;
