@@ -63,9 +63,11 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
-			EventSystem.current?.Process();
 			RunStarts();
-			foreach (MonoBehaviour b in Behaviours()) {
+			// The event system updates first; what its clicks turn on updates from the next frame.
+			List<MonoBehaviour> updating = Behaviours();
+			EventSystem.current?.Process();
+			foreach (MonoBehaviour b in updating) {
 				if (b.started && b.isActiveAndEnabled && !b.destroyed) Send(b, "Update");
 			}
 			foreach (MonoBehaviour b in Behaviours()) {
