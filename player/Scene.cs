@@ -483,7 +483,11 @@ public static class MainScene
 		mcq.quizContentFile = new TextAsset(File.ReadAllText(DataPath("quiz.xml")));
 		mcq.questionText = Label("Question", mcq.transform, string.Empty, V(0.5f, 1), V(0, -40), V(360, 60));
 		mcq.answerButtons = new Button[4];
-		for (int i = 0; i < 4; i++) mcq.answerButtons[i] = Button("Answer " + (i + 1), mcq.transform, V(0.5f, 1), V(0, -130 - i * 59), V(360, 60), null, null);
+		for (int i = 0; i < 4; i++) {
+			// Each answer fades with its own CanvasGroup, which the first StartQuiz reads before the panel's Start.
+			mcq.answerButtons[i] = Button("Answer " + (i + 1), mcq.transform, V(0.5f, 1), V(0, -130 - i * 59), V(360, 60), null, null);
+			mcq.answerButtons[i].gameObject.AddComponent<CanvasGroup>();
+		}
 		mcq.nextQuestionButton = Button("Next", mcq.transform, V(0.5f, 0), V(60, 30), V(140, 40), mcq, "NextQuestion");
 		mcq.explanationButton = Button("Explanation", mcq.transform, V(0.5f, 0), V(-90, 30), V(140, 40), mcq, "ShowExplanation");
 		Button("Close", mcq.transform, V(1, 1), V(-25, -20), V(40, 30), mcq, "ClosePanel");
