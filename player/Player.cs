@@ -215,7 +215,7 @@ public class Player
 		return inactive;
 	}
 
-	/// <summary>The active UI under a path (every canvas without one): names, texts, toggles, inputs, lines.</summary>
+	/// <summary>The active UI under a path (every canvas without one): names, texts, toggles, inputs, lines, screen centres.</summary>
 	public string Show(string path)
 	{
 		StringBuilder output = new StringBuilder();
@@ -249,6 +249,10 @@ public class Player
 		if (selectable != null && !selectable.interactable) output.Append(" (disabled)");
 		LineRenderer line = go.GetComponent<LineRenderer>();
 		if (line != null && go.GetComponent<Label>() == null) output.Append(" line ").Append(line.positionCount).Append(" points ").Append(line.sharedMaterial.color);
+		if (go.transform is RectTransform) {
+			Vector2 center = ScreenCenter(go);
+			output.Append(" @").Append(Math.Round(center.x)).Append(',').Append(Math.Round(center.y));
+		}
 		output.Append('\n');
 		foreach (Transform child in go.transform) {
 			if (child != caption) Dump(child.gameObject, depth + 1, output);

@@ -126,6 +126,20 @@ public class FilterTests : PlayerTest
 	}
 
 	[Fact]
+	public void HidingFadesWholeGroupsMusclesFirstAndBonesLast()
+	{
+		Start(false);
+		AnatomyController.controller.SetObjectsVisible(new List<AnatomyObject>());
+		player.Wait(0.2f);
+		Assert.NotNull(Object("biceps_brachii left").group.meshRenderer.GetComponent<FadeAnimation>());
+		Assert.Null(Object("skull").group.meshRenderer.GetComponent<FadeAnimation>());
+		Assert.Equal(AnatomyObjectGroup.Mode.Combined, Object("skull").group.mode);
+		player.Wait(5);
+		Assert.Empty(Shown());
+		Assert.All(AnatomyController.controller.groupList, g => Assert.Equal(AnatomyObjectGroup.Mode.Hidden, g.mode));
+	}
+
+	[Fact]
 	public void PhoneSystemToolbarSlidesInAndOut()
 	{
 		Start(true);

@@ -117,6 +117,27 @@ public class InfoPanelTests : PlayerTest
 	}
 
 	[Fact]
+	public void LandmarkLabelsSortByDistanceAndHideBehindStructures()
+	{
+		Start(false);
+		CanvasController.controller.ShowLandmark(Object("greater_trochanter right"));
+		CanvasController.controller.ShowLandmark(Object("tibial_tuberosity left"));
+		player.Frame();
+		Transform landmarks = Find("Canvas/Landmarks").transform;
+		Assert.Equal("tibial_tuberosity left", landmarks.GetChild(1).name);
+		Run("drag 1300 700 1400 700");
+		Assert.Equal("greater_trochanter right", landmarks.GetChild(1).name);
+
+		Text tuberosity = Find("Canvas/Landmarks/tibial_tuberosity left").GetComponent<Text>();
+		CameraController.controller.SetPosition(new Vector3(-0.35f, 2, 4), new Vector3(0, 180, 0));
+		player.Frame();
+		Assert.True(tuberosity.enabled);
+		CameraController.controller.SetPosition(new Vector3(-0.35f, 2, -4), Vector3.zero);
+		player.Frame();
+		Assert.False(tuberosity.enabled);
+	}
+
+	[Fact]
 	public void ConnectedShowsTheStructuresItIsJoinedToOnItsSide()
 	{
 		Start(false);

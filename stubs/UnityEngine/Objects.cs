@@ -59,7 +59,7 @@ namespace UnityEngine
 			bool was = activeInHierarchy;
 			m_Active = value;
 			if (!was && activeInHierarchy) Runtime.Awaken(this);
-			if (was && !activeInHierarchy) Runtime.StopCoroutinesBelow(this);
+			if (was && !activeInHierarchy) Runtime.StopInactiveCoroutines();
 		}
 
 		internal void Attach(Component c)

@@ -198,14 +198,15 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in coroutines.ToArray()) {
-				if (co.owner == (Object)owner || ReferenceEquals(co.owner, owner)) {
+				if (ReferenceEquals(co.owner, owner)) {
 					co.done = true;
 					coroutines.Remove(co);
 				}
 			}
 		}
 
-		internal static void StopCoroutinesBelow(GameObject go)
+		/// <summary>Stops the coroutines of every object that is no longer active.</summary>
+		internal static void StopInactiveCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToArray()) {
 				if (!co.owner.gameObject.activeInHierarchy) {

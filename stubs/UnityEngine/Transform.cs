@@ -47,7 +47,7 @@ namespace UnityEngine
 				m_LocalScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
 			}
 			if (!wasActive && gameObject.activeInHierarchy && Runtime.loaded) Runtime.Awaken(gameObject);
-			if (wasActive && !gameObject.activeInHierarchy) Runtime.StopCoroutinesBelow(gameObject);
+			if (wasActive && !gameObject.activeInHierarchy) Runtime.StopInactiveCoroutines();
 		}
 
 		public int childCount => children.Count;
