@@ -37,6 +37,7 @@ public abstract class PlayerTest : IDisposable
 	public void Dispose()
 	{
 		Application.logMessageReceived -= Record;
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 	}
 
