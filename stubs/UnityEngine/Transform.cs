@@ -116,7 +116,6 @@ namespace UnityEngine
 			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 	}
 
 	public class RectTransform : Transform
