@@ -6,6 +6,14 @@ public class SearchTests : PlayerTest
 	const string Panel = "Canvas/Search Panel";
 	const string Results = Panel + "/Table/Scroll View/Content";
 
+	/// <summary>Opens the search panel from a toolbar and types into its field.</summary>
+	void Search(string toolbar, string words)
+	{
+		Run("click Canvas/" + toolbar + "/Search");
+		player.Wait(0.5f);
+		Run("type " + Panel + "/InputField " + words);
+	}
+
 	[Fact]
 	public void TypedWordsMatchInAnyOrderAndCaseAfterAPause()
 	{
@@ -27,9 +35,7 @@ public class SearchTests : PlayerTest
 	public void KeyboardDoneSearchesAtOnce()
 	{
 		Start(false);
-		Run("click Canvas/Tablet Toolbar/Search");
-		player.Wait(0.5f);
-		Run("type " + Panel + "/InputField heart");
+		Search("Tablet Toolbar", "heart");
 		Run("done");
 		Assert.Contains("\"Heart\"", Run("show " + Results));
 	}
@@ -38,9 +44,7 @@ public class SearchTests : PlayerTest
 	public void ChoosingAResultSelectsFliesAndOpensItsInfo()
 	{
 		Start(true);
-		Run("click Canvas/Phone Top Toolbar/Search");
-		player.Wait(0.5f);
-		Run("type " + Panel + "/InputField biceps right");
+		Search("Phone Top Toolbar", "biceps right");
 		player.Wait(1);
 		Vector3 before = Camera.main.transform.position;
 		Run("click " + Results + "/Biceps Brachii (Right)");
@@ -57,9 +61,7 @@ public class SearchTests : PlayerTest
 	public void ALandmarkResultIsSelectedWithoutHighlight()
 	{
 		Start(false);
-		Run("click Canvas/Tablet Toolbar/Search");
-		player.Wait(0.5f);
-		Run("type " + Panel + "/InputField trochanter right");
+		Search("Tablet Toolbar", "trochanter right");
 		player.Wait(1);
 		Run("click " + Results + "/Femur - Greater Trochanter (Right)");
 		player.Wait(4);
@@ -75,9 +77,7 @@ public class SearchTests : PlayerTest
 	public void CancelClearsTheFieldAndTheResults()
 	{
 		Start(false);
-		Run("click Canvas/Tablet Toolbar/Search");
-		player.Wait(0.5f);
-		Run("type " + Panel + "/InputField lung");
+		Search("Tablet Toolbar", "lung");
 		player.Wait(1);
 		Run("click " + Panel + "/Cancel");
 		Assert.Equal(string.Empty, Find(Panel + "/InputField").GetComponent<UnityEngine.UI.InputField>().text);
