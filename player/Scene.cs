@@ -285,8 +285,10 @@ public static class MainScene
 
 		RectTransform popup = UI("PopupMenu", null, Zero, Zero, V(0.5f, 0), Zero, V(210, 200));
 		popup.gameObject.AddComponent<Image>();
+		popup.gameObject.AddComponent<VerticalLayoutGroup>().padding = new RectOffset { left = 5 };
+		popup.gameObject.AddComponent<ContentSizeFitter>();
 		PopupMenu popupMenu = popup.gameObject.AddComponent<PopupMenu>();
-		popupMenu.title = Label("Title", popup, string.Empty, V(0.5f, 1), V(0, -12), V(200, 25));
+		popupMenu.title = Label("Title", popup, string.Empty, V(0.5f, 1), V(0, -10), V(200, 20));
 		popupMenu.buttonPrefab = Asset(Button("Button", null, Center, Zero, V(200, 40), null, null).gameObject);
 		Button imageButton = Button("ImageButton", null, Center, Zero, V(200, 40), null, null);
 		UI("Icon", imageButton.transform, V(0, 0.5f), V(0, 0.5f), Center, V(20, 0), V(30, 30)).gameObject.AddComponent<Image>();
@@ -295,8 +297,11 @@ public static class MainScene
 
 		RectTransform systemMenu = UI("SystemMenu", null, V(0, 1), V(0, 1), V(0, 0.5f), Zero, V(260, 200));
 		systemMenu.gameObject.AddComponent<Image>();
+		systemMenu.gameObject.AddComponent<VerticalLayoutGroup>().padding = new RectOffset { left = 5 };
+		systemMenu.gameObject.AddComponent<ContentSizeFitter>();
 		SystemMenu systemMenuScript = systemMenu.gameObject.AddComponent<SystemMenu>();
 		systemMenuScript.arrowTransform = UI("Arrow", systemMenu, V(0, 0.5f), V(0, 0.5f), V(1, 0.5f), Zero, V(20, 20));
+		systemMenuScript.arrowTransform.gameObject.AddComponent<LayoutElement>().ignoreLayout = true;
 		Register("Prefabs/SystemMenu", systemMenu.gameObject);
 
 		RectTransform row = UI("Row", null, Center, Center, Center, Zero, V(250, 40));

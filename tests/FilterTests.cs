@@ -73,6 +73,20 @@ public class FilterTests : PlayerTest
 	}
 
 	[Fact]
+	public void SystemMenuRowsAreStackedWhereATapReachesEach()
+	{
+		Start(false);
+		Run("click Canvas/Tablet System Toolbar/skeletal");
+		const string Menu = "Canvas/System Menu (skeletal)";
+		player.Tap(Player.ScreenCenter(Find(Menu + "/Row (bone)/Isolate")));
+		player.Wait(4);
+		player.Tap(Player.ScreenCenter(Find(Menu + "/Row (ligament)/Show")));
+		player.Wait(4);
+		Assert.Equal(17, Shown().Count);
+		Assert.True(Player.Shown(Object("patellar_ligament left")));
+	}
+
+	[Fact]
 	public void ResetBringsEverythingBack()
 	{
 		Start(false);

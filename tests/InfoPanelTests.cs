@@ -171,6 +171,9 @@ public class InfoPanelTests : PlayerTest
 		const string text = Panel + "/Text Panel/Scroll View/Content/Text";
 		player.Tap(Player.ScreenCenter(Find(text + "/tibial_tuberosity").transform.GetChild(1).gameObject));
 		Assert.Contains("Title: \"Tibia - Tibial Tuberosity (Left)\"", Run("show Canvas/PopupMenu(Clone)"));
+		Vector3[] corners = new Vector3[4];
+		((RectTransform)Find("Canvas/PopupMenu(Clone)").transform).GetWorldCorners(corners);
+		Assert.InRange(corners[1].y, 0, Screen.height);
 		Run("click Canvas/PopupMenu(Clone)/See Landmark");
 		Assert.Equal(AnatomyObject.Mode.Highlighted, Object("tibia left").mode);
 		Assert.Equal("Tibia - Tibial Tuberosity (Left)", CanvasController.controller.GetLabels()[0].title.text);

@@ -129,7 +129,7 @@ public class SelectTests : PlayerTest
 		Near(new Vector3(0, 6, -5.6f), Camera.main.transform.position);
 		Near(new Vector3(20, 0, 0), Camera.main.transform.eulerAngles);
 		Run("click Canvas/Tablet Toolbar/Views");
-		Run("click Canvas/PopupMenu(Clone)/Cranial");
+		player.Tap(Player.ScreenCenter(Find("Canvas/PopupMenu(Clone)/Cranial")));
 		player.Wait(3);
 		Near(new Vector3(0, 7.8f, 0.1f), Camera.main.transform.position);
 		Near(Vector3.down, Camera.main.transform.forward);

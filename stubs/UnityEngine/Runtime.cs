@@ -79,6 +79,9 @@ namespace UnityEngine
 				invokes.Remove(i);
 				if (!i.owner.destroyed) Send(i.owner, i.method);
 			}
+			foreach (MonoBehaviour b in Behaviours()) {
+				if (b is VerticalLayoutGroup group && group.isActiveAndEnabled) group.SetLayout();
+			}
 			GUI.drawn.Clear();
 			foreach (MonoBehaviour b in Behaviours()) {
 				if (b.started && b.isActiveAndEnabled && !b.destroyed) Send(b, "OnGUI");

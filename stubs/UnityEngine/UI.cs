@@ -206,7 +206,38 @@ namespace UnityEngine.UI
 		public Vector2 referenceResolution = new Vector2(800, 600);
 	}
 
-	public class LayoutElement : UIBehaviour { }
+	public class LayoutElement : UIBehaviour
+	{
+		public bool ignoreLayout;
+	}
+
+	/// <summary>
+	/// Stacks its active children from its top edge down, in sibling order, each at padding.left and
+	/// keeping its own size; a child whose LayoutElement ignores layout stays where it is. With a
+	/// ContentSizeFitter beside it, its height follows the stack. Runs once a frame, before drawing.
+	/// </summary>
+	public class VerticalLayoutGroup : UIBehaviour
+	{
+		public RectOffset padding = new RectOffset();
+
+		internal void SetLayout()
+		{
+			float y = 0;
+			foreach (Transform child in transform) {
+				LayoutElement element = child.GetComponent<LayoutElement>();
+				if (!child.gameObject.activeSelf || (element != null && element.ignoreLayout)) continue;
+				RectTransform rt = (RectTransform)child;
+				Vector2 size = rt.sizeDelta;
+				rt.anchorMin = rt.anchorMax = new Vector2(0, 1);
+				rt.anchoredPosition = new Vector2(padding.left + rt.pivot.x * size.x, -y - (1 - rt.pivot.y) * size.y);
+				y += size.y;
+			}
+			RectTransform self = (RectTransform)transform;
+			if (GetComponent<ContentSizeFitter>() != null) self.sizeDelta = new Vector2(self.sizeDelta.x, y);
+		}
+	}
+
+	public class ContentSizeFitter : UIBehaviour { }
 
 	public class HorizontalLayoutGroup : UIBehaviour
 	{
