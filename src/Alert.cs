@@ -20,7 +20,10 @@ public class Alert : MonoBehaviour {
 
 	public void Close ()
 	{
-		CanvasController.controller.modalPanelBackground.SetActive(false);
+		// Another alert still open keeps the background.
+		if (CanvasController.controller.GetComponentsInChildren<Alert>().Length == 1) {
+			CanvasController.controller.modalPanelBackground.SetActive(false);
+		}
 		Destroy(transform.gameObject);
 	}
 

@@ -393,7 +393,7 @@ public class AnatomyController : MonoBehaviour
 					if (!hits.Contains(hitName)) {
 						hits.Add(hitName);
 						// Hits are keyed by transform name, which equals objectID. A collider that
-						// is not in objectList adds a null entry here.
+						// is not in objectList adds a null entry here, dropped after the grid.
 						hitAnatomyObjects.Add(FindObjectWithTransform(raycastHit.transform));
 					}
 					if (!objectRaycastHits.ContainsKey(hitName)) {
@@ -404,6 +404,7 @@ public class AnatomyController : MonoBehaviour
 				}
 			}
 		}
+		hitAnatomyObjects.RemoveAll(obj => obj == null);
 
 		// If any nerve, artery or vein was hit, only those types can be chosen. Among the
 		// candidates, the object hit by the most grid rays wins.

@@ -20,6 +20,7 @@ public class AnatomyLabel : MonoBehaviour {
 
 	public RectTransform arrow;
 	private Vector2 arrowPosition;
+	private bool positioned;
 
 	private void Start () {
 		rectTransform = GetComponent<RectTransform>();
@@ -27,7 +28,9 @@ public class AnatomyLabel : MonoBehaviour {
 	}
 
 	private void Update () {
-		SetPosition();
+		if (positioned) {
+			SetPosition();
+		}
 	}
 
 	// Wait a frame for the text to be set, then move towards the target.
@@ -41,6 +44,7 @@ public class AnatomyLabel : MonoBehaviour {
 
 		// All set!
 		SetPosition();
+		positioned = true;
 	}
 
 	private void SetPosition () {

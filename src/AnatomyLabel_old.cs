@@ -173,9 +173,9 @@ public class AnatomyLabel_old : MonoBehaviour {
 		controlsVisible = visible;
 
 		if (animated) {
-			// Starting it by name means StopCoroutine("AnimateControls") can stop it. A second
-			// toggle during the 0.3 s animation starts another coroutine, and both write the
-			// height until they finish.
+			// Started by name so a second toggle during the 0.3 s animation can stop the first
+			// one; the new one runs from the current height.
+			StopCoroutine("AnimateControls");
 			StartCoroutine("AnimateControls");
 		} else {
 			// The heights 60 and 30 must match those in AnimateControls.

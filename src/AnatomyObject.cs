@@ -80,6 +80,8 @@ public class AnatomyObject {
 		if (mode == Mode.Normal) {
 			RemoveHighlight();
 			transform.gameObject.SetActive(true);
+			// The instance Faded mode made is not used again.
+			if (previousMode == Mode.Faded && meshRenderer.sharedMaterial != originalMaterial) GameObject.Destroy(meshRenderer.sharedMaterial);
 			meshRenderer.sharedMaterial = originalMaterial;
 			meshCollider.enabled = true;
 			// The fade runs only when coming out of Hidden; other changes back to Normal are
@@ -97,8 +99,10 @@ public class AnatomyObject {
 			}
 			
 		} else if (mode == Mode.Faded) {
+			RemoveHighlight();
+			transform.gameObject.SetActive(true);
 			// Reading .material creates a per-object instance, so only this part turns
-			// transparent. The instance is left behind once the shared material is restored.
+			// transparent. Normal mode destroys it when it restores the shared material.
 			Material mat = meshRenderer.material;
 			mat.shader = TransparentShader;
 			Color c = mat.color;
@@ -109,6 +113,8 @@ public class AnatomyObject {
 
 		} else if (mode == Mode.Highlighted) {
 			transform.gameObject.SetActive(true);
+			// A fade-out still running would turn the part off again, so a fade-in replaces it.
+			if (previousMode == Mode.Hidden && transform.GetComponent<FadeAnimation>() != null) FadeAnimation.FadeObject(transform, false);
 			// A highlight keeps the current material and adds an overlay object on top.
 			ShowHighlight();
 		}

@@ -168,13 +168,14 @@ public class AppController : MonoBehaviour
         TakeScreenshot();
         
         int waitCount = 0;
-        while (!File.Exists(path)) //Sometimes screenshot takes longer - wait until it finishes
+        while (!File.Exists(path) && waitCount < 300) //Sometimes screenshot takes longer - wait until it finishes
         {
             waitCount++;
             yield return null;
         }
         
-        ShareImage(path, "LordeVel Screenshot", "LordeVel Screenshot", string.Empty);
+        if (File.Exists(path)) //Nothing to share if the screenshot never came
+            ShareImage(path, "LordeVel Screenshot", "LordeVel Screenshot", string.Empty);
         AnatomyController.controller.UpdateLOD();
     }
 

@@ -36,8 +36,8 @@ public class CameraController : MonoBehaviour
 		//Calculate approxmimate screen size
 		float dpi = Screen.dpi; // - NOT ACCURATE!
 		// Scales speeds so a swipe of equal physical length moves the camera the same amount on
-		// every screen density. When Screen.dpi reports 0 this divides to infinity.
-		float screenSizeScaling = 132 / dpi;
+		// every screen density. When Screen.dpi reports 0 the speeds stay unscaled.
+		float screenSizeScaling = dpi > 0 ? 132 / dpi : 1;
 
         zoomSpeed *= screenSizeScaling;
         rotationSpeed *= screenSizeScaling;

@@ -120,7 +120,8 @@ public class CanvasController : MonoBehaviour {
 
 	public void SetToolbarVisible(bool visible) {
 		// Started by name so the coroutine can be stopped by that same name. A second call while
-		// one is running lets both move the same transforms.
+		// one is running stops it and slides on from where it is.
+		StopCoroutine("AnimateSetToolbarVisible");
 		StartCoroutine("AnimateSetToolbarVisible", visible);
 	}
 

@@ -109,7 +109,9 @@ public class ContentPanel : MonoBehaviour
         // When opening with nothing shown yet, load the structure already selected in the scene.
         if(!visible && AnatomyController.controller.selectedObject != null && selectedObject == null && AnatomyController.controller.selectedObject != selectedObject)
         {
+            // Showing it opens the panel through a nested call, so the slide is not started twice.
             ShowInfoForObject(AnatomyController.controller.selectedObject);
+            return;
         }
 
         // Read visible before the coroutine changes it; visible is only updated when the animation
@@ -678,6 +680,11 @@ public class ContentPanel : MonoBehaviour
 
         AnatomyObject linkObject = AnatomyController.controller.FindObjectWithID(target, positiontoLook);
         
+        // A link to a structure that isn't in the body opens nothing.
+        if (linkObject == null)
+        {
+            return;
+        }
 
 		List<string> options = new List<string>();
         List<UnityAction> functions = new List<UnityAction>();

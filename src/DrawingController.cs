@@ -71,7 +71,7 @@ public class DrawingController : MonoBehaviour {
 				currentLineRenderer = lineObject.AddComponent<LineRenderer>();
 				currentLineRenderer.material = lineMaterial;
 				// Accessing material makes a per-stroke instance, so this colour does not change
-				// earlier strokes.
+				// earlier strokes. Undo and clear destroy it with the stroke.
 				currentLineRenderer.material.color = selectedColor;
 				currentLineRenderer.startWidth = 0.005f;
 				currentLineRenderer.endWidth = 0.005f;
@@ -103,8 +103,9 @@ public class DrawingController : MonoBehaviour {
 
 	public void ClearDrawings ()
 	{
-		// Destroy all child game objects containing drawings
+		// Destroy all child game objects containing drawings, with their stroke materials
 		for (int i = transform.childCount - 1; i >= 0; i--) {
+			Destroy(transform.GetChild(i).GetComponent<LineRenderer>().sharedMaterial);
 			Destroy(transform.GetChild(i).gameObject);
 		}
 
@@ -128,6 +129,7 @@ public class DrawingController : MonoBehaviour {
 		int count = transform.childCount;
 		Transform lastChild = transform.GetChild(transform.childCount - 1);
 
+		Destroy(lastChild.GetComponent<LineRenderer>().sharedMaterial);
 		Destroy(lastChild.gameObject);
 
 		currentLineRenderer = null;

@@ -59,15 +59,17 @@ public class FadeAnimation : MonoBehaviour {
 		// A partly transparent start resumes from its current alpha, e.g. alpha 0.3 fading out
 		// starts at animationTime 0.7.
 		if ((color.a > 0) && (color.a < 1)) {
-			initialValue = color.a;
-			animationTime = initialValue;
+			animationTime = color.a;
 			
 			if (fadeOut == true) {
-				animationTime = 1 - initialValue;
+				animationTime = 1 - color.a;
 			}
 		}
 		
-		originalMaterial = objectRenderer.sharedMaterial;
+		// A fade that replaced a running one keeps the material that one is to restore.
+		if (originalMaterial == null) {
+			originalMaterial = objectRenderer.sharedMaterial;
+		}
 		// Swaps in a per-object transparent copy; the shared material is restored when done.
 		objectRenderer.material.shader = AnatomyObject.TransparentShader;
 		objectRenderer.material.color = color;
@@ -98,8 +100,12 @@ public class FadeAnimation : MonoBehaviour {
 				}
 			}
 			
-			// Restoring the shared material discards the temporary instance's look.
+			// Restoring the shared material discards the temporary instance, which is destroyed.
+			Material instance = objectRenderer.material;
 			objectRenderer.sharedMaterial = originalMaterial;
+			if (instance != originalMaterial) {
+				Destroy(instance);
+			}
 
 			if (fadeOut == false) {
 				MeshCollider meshCollider = GetComponent<MeshCollider>();
@@ -128,6 +134,9 @@ public class FadeAnimation : MonoBehaviour {
 		}
 
 		FadeAnimation animation = objectTransform.gameObject.AddComponent<FadeAnimation>();
+		if (existingAnimation != null) {
+			animation.originalMaterial = existingAnimation.originalMaterial;
+		}
 		animation.fadeOut = fadeOut;
 		animation.disableObjectAfterAnimation = disableObjectAfterAnimation;
 		animation.disableRendererAfterAnimation = disableRendererAfterAnimation;

@@ -45,13 +45,12 @@ public class MeshCombine : MonoBehaviour
 
 	void Start()
 	{
-        // With combineOnStart false, this still starts the coroutine, which combines anyway after
-        // the delay.
+        // With combineOnStart false, nothing is combined until Combine is called.
         if(combineOnStart && frameToWait == 0)
         {
             Combine();
         }
-        else
+        else if(combineOnStart)
         {
             StartCoroutine(CombineLate());
         }
@@ -120,6 +119,12 @@ public class MeshCombine : MonoBehaviour
                 // reuse the last sub-mesh.
                 combineInstance.subMeshIndex = Math.Min(m, combineInstance.mesh.subMeshCount - 1);
                 List<MeshCombineUtility.MeshInstance> instances;
+
+                // An empty material slot has nothing to draw with, so it adds nothing.
+                if (materials[m] == null)
+                {
+                    continue;
+                }
 
                 if (!combines.TryGetValue(materials[m], out instances))
                 {
@@ -193,7 +198,7 @@ public class MeshCombine : MonoBehaviour
         }
 
         // Default value for shadow
-        GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+        GetComponent<Renderer>().shadowCastingMode = castShadow ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
         GetComponent<Renderer>().receiveShadows = receiveShadow;
     }
 }

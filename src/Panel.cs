@@ -84,6 +84,8 @@ public class Panel : MonoBehaviour
 			CanvasController.controller.modalPanelBackground.SetActive(true);
 		}
 
+		// A close still running would turn the panel off after it has opened.
+		StopCoroutine("AnimatePanel");
 		StartCoroutine("AnimatePanel", true);
 	}
 

@@ -159,11 +159,9 @@ public class QuizPanel : MonoBehaviour
             }
         }
 
-        // Try to add 3 incorrect answers.
-        for (int index2 = 0; index2 < 3; index2++)
+        // Try to add 3 incorrect answers; if no other object shares the type, there are none.
+        for (int index2 = 0; index2 < 3 && nextQuestionList.Count > 0; index2++)
         {
-            // If no other object shares the type, the list is empty here and indexing it throws;
-            // the pool needs at least one same-type object per target.
             int index3 = Random.Range(0, nextQuestionList.Count);
             AnatomyObject incorrectAnswerObject = nextQuestionList[index3];
             answerObjectList.Add(incorrectAnswerObject);
@@ -203,6 +201,12 @@ public class QuizPanel : MonoBehaviour
             button.colors = buttonColors;
 
             button.interactable = true;
+            button.gameObject.SetActive(true);
+        }
+        // Buttons without an answer this question are hidden.
+        for (int index2 = answerObjectList.Count; index2 < answerButtons.Length; index2++)
+        {
+            answerButtons[index2].gameObject.SetActive(false);
         }
 
         if (AppController.phone)
@@ -309,13 +313,17 @@ public class QuizPanel : MonoBehaviour
 
         if (!visible)
             gameObject.SetActive(true);
+        // Set at once, so a request during the slide reverses it.
+        visible = showPanel;
 
         // Started by name so the coroutine can also be stopped by name.
+        StopCoroutine("AnimateSetPanelVisible");
         StartCoroutine("AnimateSetPanelVisible", showPanel);
 
         // Slide toolbar in/out for phone version.
         if (toolbar != null) 
         {
+            StopCoroutine("AnimateSetToolbarVisible");
             StartCoroutine("AnimateSetToolbarVisible", showPanel);
         }
 
@@ -388,7 +396,6 @@ public class QuizPanel : MonoBehaviour
         // Snaps to the exact target because the last step can overshoot 1.
         rectTransform.anchoredPosition = targetPosition;
 
-        // Set only at the end, so SetPanelVisible sees the old state until the slide finishes.
         visible = showPanel;
 
         // Only make the object inactive at the end of the animation.

@@ -50,9 +50,11 @@ public class Table : MonoBehaviour
         // Running offset from the top of the content; a cell is placed at -y, so a list of 40-unit
         // rows puts the third row at -80.
         float y = 0.0f;
+        int count = 0;
 
         foreach (string item in items)
         {
+            int index = count++;
             GameObject cell = Object.Instantiate(tableCellPrefab) as GameObject;
             RectTransform cellTransform = cell.GetComponent<RectTransform>();
             cellTransform.SetParent(scrollRect.content, false);
@@ -64,9 +66,8 @@ public class Table : MonoBehaviour
             Button cellButton = cell.GetComponent<Button>();
             cellButton.onClick.AddListener(() =>
             {
-                // Captures the caller's list, so if an item string appears twice both rows report
-                // the first index.
-                tableCellSelectedCallback(items.IndexOf(item));
+                // Each row reports its own position, also when an item string appears twice.
+                tableCellSelectedCallback(index);
             });
 
             // Rows here do not overlap and are not added to itemTags, so ItemCount stays 0 for

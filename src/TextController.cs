@@ -55,7 +55,8 @@ public class TextController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         {
             textComponent.text = ProcessText(text);
             // Hit areas need the laid-out character positions, so they are built after a delay
-            // rather than right away.
+            // rather than right away; a pending build for earlier text is dropped.
+            CancelInvoke("AddHyperlinkButtons");
             Invoke("AddHyperlinkButtons", 0.5f);
         }
         else

@@ -62,12 +62,14 @@ public class TextEditorDialog : MonoBehaviour
     }
 
     /// <summary>
-    /// The dialog is hidden, not destroyed; each ShowDialog creates a new instance.
+    /// The dialog is hidden at once and destroyed at the end of the frame; each ShowDialog creates
+    /// a new instance.
     /// </summary>
     void Close()
     {
         CanvasController.controller.modalPanelBackground.SetActive(false);
         gameObject.SetActive(false);
+        Destroy(gameObject);
     }
 
 

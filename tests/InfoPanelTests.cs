@@ -85,6 +85,13 @@ public class InfoPanelTests : PlayerTest
 		player.Wait(1);
 		Assert.Equal("Hide", TextAt(Panel + "/Button Panel/Hide/Text"));
 		Assert.Contains("biceps_brachii left", Shown());
+
+		// Shown again while it still fades out, it stays shown with its own material.
+		Run("click " + Panel + "/Button Panel/Hide");
+		Run("click " + Panel + "/Button Panel/Hide");
+		player.Wait(1);
+		Assert.Contains("biceps_brachii left", Shown());
+		Assert.Same(Object("biceps_brachii right").meshRenderer.sharedMaterial, Object("biceps_brachii left").meshRenderer.sharedMaterial);
 	}
 
 	[Fact]
@@ -190,6 +197,9 @@ public class InfoPanelTests : PlayerTest
 		GameObject web = null;
 		foreach (Transform link in Find(text).transform) if (link.name == "http://example.org/skull") web = link.GetChild(0).gameObject;
 		Assert.Contains("OpenURL: http://example.org/skull", Output(() => player.Tap(Player.ScreenCenter(web))));
+
+		CanvasController.controller.contentPanel.textArea.hyperlinkSelected("appendix");
+		Assert.Null(Find("Canvas/PopupMenu(Clone)"));
 	}
 
 	[Fact]

@@ -46,6 +46,15 @@ public class MenuTests : PlayerTest
 		player.Wait(0.5f);
 		Assert.False(Find("Canvas/About Panel").activeSelf);
 		Assert.False(Find("Canvas/Modal Background").activeSelf);
+
+		// Opened again while it still closes, it stays open.
+		Run("click Canvas/Tablet Toolbar/Menu");
+		Run("click Canvas/PopupMenu(Clone)/About this app");
+		Run("click Canvas/About Panel/Close");
+		Run("click Canvas/Tablet Toolbar/Menu");
+		Run("click Canvas/PopupMenu(Clone)/About this app");
+		player.Wait(1);
+		Assert.True(Find("Canvas/About Panel").activeSelf);
 	}
 
 	[Fact]
@@ -108,7 +117,7 @@ public class MenuTests : PlayerTest
 		Run("click Canvas/TextEditorDialog(Clone)/Save");
 		Assert.Equal("Deltoid is sore", saved);
 		Assert.Equal(1, calls);
-		Assert.False(Find("Canvas/TextEditorDialog(Clone)").activeSelf);
+		Assert.Null(Find("Canvas/TextEditorDialog(Clone)"));
 		Assert.False(Find("Canvas/Modal Background").activeSelf);
 
 		TextEditorDialog.ShowDialog("Note", text => calls++);

@@ -22,7 +22,13 @@ public class MeshCombineTests : PlayerTest
 			renderers[i].sharedMaterial = material;
 		}
 
+		GameObject emptySlot = new GameObject("Empty slot");
+		emptySlot.transform.SetParent(parent.transform, false);
+		emptySlot.AddComponent<MeshFilter>().sharedMesh = renderers[0].GetComponent<MeshFilter>().sharedMesh;
+		emptySlot.AddComponent<MeshRenderer>().sharedMaterial = null;
+
 		MeshCombine combine = parent.AddComponent<MeshCombine>();
+		combine.castShadow = true;
 		combine.Combine();
 
 		Mesh mesh = parent.GetComponent<MeshFilter>().sharedMesh;
@@ -32,6 +38,7 @@ public class MeshCombineTests : PlayerTest
 		Assert.Equal(new Vector3(4, 3, 1), mesh.bounds.max);
 		Assert.False(renderers[0].enabled || renderers[1].enabled);
 		Assert.True(parent.GetComponent<MeshRenderer>().enabled);
+		Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, parent.GetComponent<MeshRenderer>().shadowCastingMode);
 	}
 }
 
@@ -61,7 +68,7 @@ public class ComponentTests : PlayerTest
 	public void MeshCombineOnStartMakesOneSubMeshPerMaterial()
 	{
 		Start(false, false);
-		GameObject now = Cubes(true, 0, true, true), later = Cubes(true, 2, false, false);
+		GameObject now = Cubes(true, 0, true, true), later = Cubes(true, 2, false, false), idle = Cubes(false, 0, false, false);
 		player.Frame();
 		Assert.Equal(2, now.GetComponent<MeshFilter>().sharedMesh.subMeshCount);
 		Assert.Equal(2, now.GetComponent<MeshRenderer>().sharedMaterials.Length);
@@ -72,6 +79,7 @@ public class ComponentTests : PlayerTest
 		player.Frame();
 		Assert.Equal(36, later.GetComponent<MeshFilter>().sharedMesh.GetTriangles(1).Length);
 		Assert.All(later.GetComponentsInChildren<MeshRenderer>(), r => Assert.Equal(r.gameObject == later, r.enabled));
+		Assert.Null(idle.GetComponent<MeshFilter>());
 
 		GameObject outer = new GameObject("Outer");
 		MeshCombine all = outer.AddComponent<MeshCombine>();

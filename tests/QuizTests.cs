@@ -89,6 +89,7 @@ public class QuizTests : PlayerTest
 		player.Wait(2);
 		const string phone = "Canvas/Phone Quiz Panel";
 		Assert.Equal("Q1 of 2", TextAt(phone + "/Question"));
+		Assert.False(Find(phone + "/Answer 3").activeSelf);
 		Assert.Equal("Score: 0", TextAt("Canvas/Quiz Toolbar/Score"));
 		Run("click " + phone + "/" + Answer(phone, true).name);
 		Assert.Equal("Score: 1", TextAt("Canvas/Quiz Toolbar/Score"));
@@ -98,6 +99,11 @@ public class QuizTests : PlayerTest
 		Assert.True(AnatomyController.controller.objectSelectionEnabled);
 		Assert.Empty(CanvasController.controller.GetLabels());
 		Assert.DoesNotContain(AnatomyController.controller.objectList, o => o.mode == AnatomyObject.Mode.Highlighted);
+
+		// A structure with no other of its type is asked with its own name alone.
+		CanvasController.controller.quizMenuPanel.phoneQuizPanel.StartQuiz(new System.Collections.Generic.List<AnatomyObject> { Object("trachea") });
+		Assert.Equal("Trachea", TextAt(phone + "/Answer 1/Text"));
+		Assert.False(Find(phone + "/Answer 2").activeSelf);
 	}
 
 	[Fact]

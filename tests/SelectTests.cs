@@ -18,6 +18,34 @@ public class SelectTests : PlayerTest
 	}
 
 	[Fact]
+	public void ATapOnAColliderOutsideTheStructuresSelectsWhatLiesAroundIt()
+	{
+		Start(false);
+		Vector2 point = ScreenPoint("lung left");
+		Physics.Raycast(Camera.main.ScreenPointToRay(point), out RaycastHit hit);
+		GameObject marker = new GameObject("Marker");
+		marker.transform.position = hit.point;
+		marker.transform.localScale = Vector3.one * 0.02f;
+		marker.AddComponent<MeshCollider>().sharedMesh = AssetBundle.LoadFromFile("cubes").LoadAsset("cube") as Mesh;
+		player.Tap(point);
+		Assert.Equal("lung left", AnatomyController.controller.selectedObject.objectID);
+	}
+
+	[Fact]
+	public void FadedModeShowsAHiddenPartWithoutItsHighlight()
+	{
+		Start(false);
+		Tap("lung left");
+		AnatomyObject lung = Object("lung left"), heart = Object("heart");
+		lung.SetMode(AnatomyObject.Mode.Faded);
+		player.Frame();
+		Assert.Null(GameObject.Find("lung left highlight"));
+		heart.SetMode(AnatomyObject.Mode.Hidden, false);
+		heart.SetMode(AnatomyObject.Mode.Faded);
+		Assert.True(heart.transform.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void NervesAndVesselsWinOverWhatLiesAroundThem()
 	{
 		Start(false);

@@ -172,18 +172,25 @@ namespace UnityEngine
 		{
 			MethodInfo m = Runtime.FindMethod(GetType(), methodName);
 			object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-			return StartCoroutine((IEnumerator)m.Invoke(this, args));
+			Coroutine co = StartCoroutine((IEnumerator)m.Invoke(this, args));
+			co.method = methodName;
+			return co;
 		}
+
+		public void StopCoroutine(string methodName) => Runtime.StopCoroutines(this, methodName);
 
 		public void StopAllCoroutines() => Runtime.StopCoroutines(this);
 
 		public void Invoke(string methodName, float time) => Runtime.invokes.Add(new Runtime.Invocation { owner = this, method = methodName, time = Time.time + time });
+
+		public void CancelInvoke(string methodName) => Runtime.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
 	}
 
 	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
+		internal string method;
 		internal bool done, endOfFrame;
 		internal float resumeTime;
 		internal int lastFrame;

@@ -198,10 +198,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
+		internal static void StopCoroutines(MonoBehaviour owner, string method = null)
 		{
 			foreach (Coroutine co in coroutines.ToArray()) {
-				if (ReferenceEquals(co.owner, owner)) {
+				if (ReferenceEquals(co.owner, owner) && (method == null || co.method == method)) {
 					co.done = true;
 					coroutines.Remove(co);
 				}
