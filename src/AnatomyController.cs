@@ -701,34 +701,18 @@ public class AnatomyController : MonoBehaviour
 		// circulatory, other, skeletal one set goes muscular first and the other goes skeletal
 		// first.
 		List<string> systemFadeOrder = new List<string>(new string[]{"muscular", "circulatory", "other", "skeletal"});
-		List<List<object>> fadeInObjectLists = new List<List<object>>();
 		List<List<object>> fadeOutObjectLists = new List<List<object>>();
+		List<List<object>> fadeInObjectLists = new List<List<object>>();
 		for (int i = 0; i < systemFadeOrder.Count; ++i) {
-			List<object> fadeInObjects = new List<object>();
+			List<object> fadeOutObjects = new List<object>();
 			foreach (AnatomyObject obj in visibleAnatomyObjects) {
 				if (obj.system == systemFadeOrder[i] || (!systemFadeOrder.Contains(obj.system) && systemFadeOrder[i] == "other")) {
-					fadeInObjects.Add(obj);
+					fadeOutObjects.Add(obj);
 				}
 			}
 			foreach (AnatomyObjectGroup group in visibleGroups) {
 				// A group is staged by the system of its first object only, so a group must hold
 				// at least one object and is treated as one system.
-				if (group.objects[0].system == systemFadeOrder[i] || (!systemFadeOrder.Contains(group.objects[0].system) && systemFadeOrder[i] == "other")) {
-					fadeInObjects.Add(group);
-				}
-			}
-			if (fadeInObjects.Count > 0) {
-				fadeInObjectLists.Add(fadeInObjects);
-			}
-		}
-		for (int i = systemFadeOrder.Count - 1; i >= 0; --i) {
-			List<object> fadeOutObjects = new List<object>();
-			foreach (AnatomyObject obj in hiddenAnatomyObjects) {
-				if (obj.system == systemFadeOrder[i] || (!systemFadeOrder.Contains(obj.system) && systemFadeOrder[i] == "other")) {
-					fadeOutObjects.Add(obj);
-				}
-			}
-			foreach (AnatomyObjectGroup group in hiddenGroups) {
 				if (group.objects[0].system == systemFadeOrder[i] || (!systemFadeOrder.Contains(group.objects[0].system) && systemFadeOrder[i] == "other")) {
 					fadeOutObjects.Add(group);
 				}
@@ -737,13 +721,29 @@ public class AnatomyController : MonoBehaviour
 				fadeOutObjectLists.Add(fadeOutObjects);
 			}
 		}
-		StartCoroutine(FadeObjects(fadeInObjectLists, fadeOutObjectLists));
+		for (int i = systemFadeOrder.Count - 1; i >= 0; --i) {
+			List<object> fadeInObjects = new List<object>();
+			foreach (AnatomyObject obj in hiddenAnatomyObjects) {
+				if (obj.system == systemFadeOrder[i] || (!systemFadeOrder.Contains(obj.system) && systemFadeOrder[i] == "other")) {
+					fadeInObjects.Add(obj);
+				}
+			}
+			foreach (AnatomyObjectGroup group in hiddenGroups) {
+				if (group.objects[0].system == systemFadeOrder[i] || (!systemFadeOrder.Contains(group.objects[0].system) && systemFadeOrder[i] == "other")) {
+					fadeInObjects.Add(group);
+				}
+			}
+			if (fadeInObjects.Count > 0) {
+				fadeInObjectLists.Add(fadeInObjects);
+			}
+		}
+		StartCoroutine(FadeObjects(fadeOutObjectLists, fadeInObjectLists));
 	}
 
 	/// <summary>
 	/// Each inner list is one system stage: every entry in the first list is started together, and
 	/// the next stage begins only once none of that stage's transforms still carries a
-	/// FadeAnimation, polled every 0.1 s. The first list is processed before the second.
+	/// FadeAnimation, polled every 0.1 s. The fade-ins run before the fade-outs.
 	/// </summary>
 	IEnumerator FadeObjects(List<List<object>> fadeOutObjectLists, List<List<object>> fadeInObjectLists)
 	{
