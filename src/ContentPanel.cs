@@ -672,13 +672,13 @@ public class ContentPanel : MonoBehaviour
         Debug.Log("Hyperlink: " + target);
 
         // Resolve the link on the current structure's side, or Center when nothing is selected.
-        AnatomyObject.Position positiontoLook = AnatomyObject.Position.Center;
+        AnatomyObject.Position positionToLook = AnatomyObject.Position.Center;
         if (selectedObject != null)
         {
-            positiontoLook = selectedObject.position;
+            positionToLook = selectedObject.position;
         }
 
-        AnatomyObject linkObject = AnatomyController.controller.FindObjectWithID(target, positiontoLook);
+        AnatomyObject linkObject = AnatomyController.controller.FindObjectWithID(target, positionToLook);
         
         // A link to a structure that isn't in the body opens nothing.
         if (linkObject == null)
@@ -700,7 +700,7 @@ public class ContentPanel : MonoBehaviour
             functions.Add(() => 
             {
                 AnatomyController.controller.DeselectObjects();
-                test_HighlightObject(linkObject);
+                HighlightObject(linkObject);
 
                 SetCurrentObject(linkObject);
             });
@@ -708,7 +708,7 @@ public class ContentPanel : MonoBehaviour
             options.Add("See Object");
             functions.Add(() => 
             {
-                test_HighlightObject(linkObject);
+                HighlightObject(linkObject);
             });
         }
 
@@ -717,30 +717,30 @@ public class ContentPanel : MonoBehaviour
         Vector2 pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 		PopupMenu.ShowMenu(linkObject.GetFullName(), options.ToArray(), functions.ToArray(), null, pos);
     }
-    private void test_HighlightObject(AnatomyObject obj)
+    private void HighlightObject(AnatomyObject obj)
     {
         
         // Clear earlier highlights but keep the panel's current object highlighted.
-        foreach (AnatomyObject objeto in AnatomyController.controller.objectList)
+        foreach (AnatomyObject anatomyObject in AnatomyController.controller.objectList)
         {
-            if (objeto.mode == AnatomyObject.Mode.Highlighted)
+            if (anatomyObject.mode == AnatomyObject.Mode.Highlighted)
             {
-                if (objeto != selectedObject)
+                if (anatomyObject != selectedObject)
                 {
-                    objeto.SetMode(AnatomyObject.Mode.Normal);
+                    anatomyObject.SetMode(AnatomyObject.Mode.Normal);
                 }
             }
         }
-        List<AnatomyObject> objectsToHigh = new List<AnatomyObject>();
+        List<AnatomyObject> objectsToHighlight = new List<AnatomyObject>();
         
         if (obj.type != AnatomyObject.Type.Landmark)
         {
         
-            objectsToHigh.Add(obj);
+            objectsToHighlight.Add(obj);
         }
         else
         {
-            objectsToHigh.Add(obj.parent);
+            objectsToHighlight.Add(obj.parent);
         }
 
         // Only the part of objectID before the first space is used for the lookup.
@@ -760,23 +760,23 @@ public class ContentPanel : MonoBehaviour
                 if (objFound.type != AnatomyObject.Type.Landmark)
                 {
                     
-                    objectsToHigh.Add(objFound);
+                    objectsToHighlight.Add(objFound);
                 }
                 else
                 {
                     
-                    objectsToHigh.Add(objFound.parent);
+                    objectsToHighlight.Add(objFound.parent);
                 }
                 
             }
         }
 
-        foreach (AnatomyObject objHigh in objectsToHigh)
+        foreach (AnatomyObject objectToHighlight in objectsToHighlight)
         {   
          
-            objHigh.SetMode(AnatomyObject.Mode.Highlighted);
+            objectToHighlight.SetMode(AnatomyObject.Mode.Highlighted);
             // The group is refreshed after each mode change.
-            objHigh.group.UpdateGroup();
+            objectToHighlight.group.UpdateGroup();
         }
 
         CanvasController.controller.ShowLabelForObject(obj);

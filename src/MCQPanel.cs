@@ -32,8 +32,8 @@ public class MCQPanel : Panel
 			button.onClick.AddListener(delegate { AnswerButtonSelected(button); });
 
 			// ensure button starts transparent
-			CanvasGroup btn = button.gameObject.AddComponent<CanvasGroup>();
-			btn.alpha = 0;
+			CanvasGroup canvasGroup = button.gameObject.AddComponent<CanvasGroup>();
+			canvasGroup.alpha = 0;
 
 			// change button colours to make unintteractive options more obvious
 			ColorBlock colors = button.colors;
@@ -61,11 +61,11 @@ public class MCQPanel : Panel
 					q.text = reader.GetAttribute("text");
 					q.explanation = reader.GetAttribute("explanation");
 
-					string ss = reader.GetAttribute("answers");
+					string answerString = reader.GetAttribute("answers");
 					// Answers are separated by ';' and the first one listed is the correct answer;
 					// empty entries are kept, so "a;;b" gives three answers.
-					string[] a = ss.Split(new string[] { ";" }, System.StringSplitOptions.None);
-					q.answers.AddRange(a);
+					string[] answers = answerString.Split(new string[] { ";" }, System.StringSplitOptions.None);
+					q.answers.AddRange(answers);
 
 					questions.Add(q);
 				}
@@ -92,11 +92,11 @@ public class MCQPanel : Panel
 
 		// the first answer is the correct one, move it to a random position
 		correctAnswerIndex = UnityEngine.Random.Range(0, selectedQuestion.answers.Count);
-		string s = selectedQuestion.answers[0];
+		string correctAnswer = selectedQuestion.answers[0];
 		selectedQuestion.answers.RemoveAt(0);
 		// Taking the answer out before inserting it keeps the list the same length, so
 		// correctAnswerIndex points straight at the correct answer.
-		selectedQuestion.answers.Insert(correctAnswerIndex, s);
+		selectedQuestion.answers.Insert(correctAnswerIndex, correctAnswer);
 
 		// configure text and buttons
 		questionText.text = selectedQuestion.text;
@@ -107,8 +107,8 @@ public class MCQPanel : Panel
 			answerButtons[i2].interactable = true;
 
 			// make sure button starts transparent
-			CanvasGroup btn = answerButtons[i2].GetComponent<CanvasGroup>();
-			btn.alpha = 0;
+			CanvasGroup canvasGroup = answerButtons[i2].GetComponent<CanvasGroup>();
+			canvasGroup.alpha = 0;
 
 			// reset button color
 			ColorBlock colors = answerButtons[i2].colors;

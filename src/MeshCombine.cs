@@ -69,8 +69,7 @@ public class MeshCombine : MonoBehaviour
 	[ContextMenu("Combine Now on Childs")]
 	public void CallCombineOnAllChilds()
     {
-		var array = gameObject.GetComponentsInChildren<MeshCombine>();
-		foreach(var item in array)
+		foreach(var item in gameObject.GetComponentsInChildren<MeshCombine>())
         {
             if (item != this)
             {
@@ -167,7 +166,7 @@ public class MeshCombine : MonoBehaviour
             gameObject.AddComponent<MeshFilter>();
         }
 
-        var filter2 = GetComponent<MeshFilter>();
+        var combinedFilter = GetComponent<MeshFilter>();
 
         if (!GetComponent<MeshRenderer>())
         {
@@ -181,11 +180,11 @@ public class MeshCombine : MonoBehaviour
         {
             // Assigning mesh in play mode gives a per-instance copy; edit mode uses sharedMesh to
             // avoid leaking copies.
-            filter2.mesh = mesh;
+            combinedFilter.mesh = mesh;
         }
         else
         {
-            filter2.sharedMesh = mesh;
+            combinedFilter.sharedMesh = mesh;
         }
         GetComponent<Renderer>().materials = combines.Keys.ToArray();
         GetComponent<Renderer>().enabled = true;

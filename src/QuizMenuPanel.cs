@@ -62,9 +62,9 @@ public class QuizMenuPanel : Panel
 			{
 				// The system type is the text between the parentheses in the toggle's name, so
 				// "Toggle (Skeletal)" gives "Skeletal"; each toggle name needs both parentheses.
-				int i = toggle.name.IndexOf("(") + 1;
-				int i2 = toggle.name.IndexOf(")");
-				string type = toggle.name.Substring(i, (i2 - i));
+				int indexStart = toggle.name.IndexOf("(") + 1;
+				int indexEnd = toggle.name.IndexOf(")");
+				string type = toggle.name.Substring(indexStart, (indexEnd - indexStart));
 
 				if (!objectTypes.Contains(type))
 				{

@@ -266,12 +266,12 @@ public class QuizPanel : MonoBehaviour
         
         Button correctButton = answerButtons[correctIndex];
 
-        ColorBlock colors2 = correctButton.colors;
-        colors2.normalColor = QuizCorrectColor;
-        colors2.highlightedColor = colors2.normalColor;
-        colors2.pressedColor = colors2.normalColor;
-        colors2.disabledColor = colors2.normalColor;
-        correctButton.colors = colors2;
+        ColorBlock correctColors = correctButton.colors;
+        correctColors.normalColor = QuizCorrectColor;
+        correctColors.highlightedColor = correctColors.normalColor;
+        correctColors.pressedColor = correctColors.normalColor;
+        correctColors.disabledColor = correctColors.normalColor;
+        correctButton.colors = correctColors;
 
         resultText.gameObject.SetActive(true);
         nextQuestionButton.gameObject.SetActive(true);
@@ -379,12 +379,12 @@ public class QuizPanel : MonoBehaviour
             if (AppController.phone)
             {
                 // Screen height in canvas units, e.g. 1920 px at scale 2 gives 960.
-                float scaleFactor = Screen.height / CanvasController.controller.GetScaleFactor();
+                float screenHeight = Screen.height / CanvasController.controller.GetScaleFactor();
                 Rect viewportRect = Camera.main.rect;
                 // Viewport starts above the panel's top edge (panel y + 200) and ends below the
                 // toolbar (50 - toolbar y), keeping the model between them.
-                viewportRect.y = 1.0f - (scaleFactor - (rectTransform.anchoredPosition.y + 200)) / scaleFactor;
-                viewportRect.height = ((scaleFactor - (rectTransform.anchoredPosition.y + 200)) - (50 - toolbarTransform.anchoredPosition.y)) / scaleFactor;
+                viewportRect.y = 1.0f - (screenHeight - (rectTransform.anchoredPosition.y + 200)) / screenHeight;
+                viewportRect.height = ((screenHeight - (rectTransform.anchoredPosition.y + 200)) - (50 - toolbarTransform.anchoredPosition.y)) / screenHeight;
                 
                 CameraController.SetCameraViewportRect(viewportRect);
                 CameraController.SetCameraFOV(Mathf.Lerp(startFOV, endFOV, step));
