@@ -33,7 +33,7 @@ public class Alert : MonoBehaviour {
 			// The prefab is cached after the first load and reused for later alerts.
 			alertPrefab = Resources.Load("Prefabs/Alert") as GameObject;
 		}
-		GameObject alertObject = Instantiate(alertPrefab) as GameObject;
+		GameObject alertObject = Instantiate(alertPrefab);
 		// Passing false keeps the prefab's layout relative to the canvas.
 		alertObject.transform.SetParent(CanvasController.controller.transform, false);
 		

@@ -157,7 +157,7 @@ public class LoadController : MonoBehaviour {
 						averagePosition += member.transform.position;
 					}
 					// Assumes the group has members; an empty group would divide by zero.
-					averagePosition /= (float)group.objects.Count;
+					averagePosition /= group.objects.Count;
 
 					if (averagePosition.y < 5) {
 						// 5 is about the halfway point where the feet start
@@ -168,7 +168,7 @@ public class LoadController : MonoBehaviour {
 
 			Vector2 size = loadingBar.sizeDelta;
 			// Progress uses i before this object is counted, so the bar ends just short of full.
-			size.x = loadingBarFrame.rect.width * ((float)i / (float)objectList.Count);
+			size.x = loadingBarFrame.rect.width * ((float)i / objectList.Count);
 			loadingBar.sizeDelta = size;
 
 			// Yields every fifth object to keep the UI responsive.

@@ -55,7 +55,7 @@ public class Table : MonoBehaviour
         foreach (string item in items)
         {
             int index = count++;
-            GameObject cell = Object.Instantiate(tableCellPrefab) as GameObject;
+            GameObject cell = Object.Instantiate(tableCellPrefab);
             RectTransform cellTransform = cell.GetComponent<RectTransform>();
             cellTransform.SetParent(scrollRect.content, false);
             cellTransform.anchoredPosition = new Vector2(0.0f, -y);
@@ -120,7 +120,7 @@ public class Table : MonoBehaviour
     /// </summary>
     public void AddHeaderItem(string title)
     {
-        GameObject header = Object.Instantiate(tableHeaderPrefab) as GameObject;
+        GameObject header = Object.Instantiate(tableHeaderPrefab);
         RectTransform headerTransform = header.GetComponent<RectTransform>();
         headerTransform.SetParent(scrollRect.content, false);
         headerTransform.anchoredPosition = new Vector2(0.0f, -totalItemHeight);
@@ -135,7 +135,7 @@ public class Table : MonoBehaviour
 
     public void AddButtonItem(string title, string tag, System.Action<string> action)
     {
-        GameObject cell = Object.Instantiate(tableCellPrefab) as GameObject;
+        GameObject cell = Object.Instantiate(tableCellPrefab);
         RectTransform cellTransform = cell.GetComponent<RectTransform>();
         cellTransform.SetParent(scrollRect.content, false);
         cellTransform.anchoredPosition = new Vector2(0.0f, -totalItemHeight);
@@ -160,7 +160,7 @@ public class Table : MonoBehaviour
 
     public void AddCheckboxItem(string title, string tag, System.Action<Toggle, string> action)
     {
-        GameObject cell = Object.Instantiate(tableCheckboxCellPrefab) as GameObject;
+        GameObject cell = Object.Instantiate(tableCheckboxCellPrefab);
         RectTransform cellTransform = cell.GetComponent<RectTransform>();
         cellTransform.SetParent(scrollRect.content, false);
         cellTransform.anchoredPosition = new Vector2(0.0f, -totalItemHeight);

@@ -79,7 +79,7 @@ public class TextEditorDialog : MonoBehaviour
     public static void ShowDialog(string title, TextSavedAction textSavedAction)
     {
         GameObject textDialogPrefab = Resources.Load("Prefabs/TextEditorDialog") as GameObject;
-        GameObject textDialogInstance = Object.Instantiate(textDialogPrefab) as GameObject;
+        GameObject textDialogInstance = Object.Instantiate(textDialogPrefab);
         textDialogInstance.transform.SetParent(CanvasController.controller.transform, false);
 
         TextEditorDialog dialogController = textDialogInstance.GetComponent<TextEditorDialog>();

@@ -9,8 +9,8 @@ public class UserContentController : MonoBehaviour
 {
     static string userContentPath;
 
-    public static System.Collections.Generic.List<Note> Notes { get; private set; }
-    public static System.Collections.Generic.List<Scene> Scenes { get; private set; }
+    public static List<Note> Notes { get; private set; }
+    public static List<Scene> Scenes { get; private set; }
 
 
     /// <summary>
@@ -20,8 +20,8 @@ public class UserContentController : MonoBehaviour
     {
         userContentPath = Application.persistentDataPath + "/user_content.dat";
 
-        Notes = new System.Collections.Generic.List<Note>();
-        Scenes = new System.Collections.Generic.List<Scene>();
+        Notes = new List<Note>();
+        Scenes = new List<Scene>();
 
         LoadContent();
     }
@@ -62,7 +62,7 @@ public class UserContentController : MonoBehaviour
     [System.Serializable]
     class UserContent
     {
-        public System.Collections.Generic.List<Note> notes;
-        public System.Collections.Generic.List<Scene> scenes;
+        public List<Note> notes;
+        public List<Scene> scenes;
     }
 }
